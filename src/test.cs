@@ -801,7 +801,7 @@ public class        Interface_graphique : Form
             if (DialogResult.OK == openFileDialog1.ShowDialog())
             {
                 string path_fichier = openFileDialog1.FileName;
-                path_fichier = path_fichier.Substring(0, path_fichier.LastIndexOf("\\"));
+                path_fichier = Path.GetDirectoryName(path_fichier);
                 if (!isThePathCorrect(path_fichier))
                 {
                     MessageBox.Show("Vous ne pouvez pas ajouter ce fichier depuis ce répertoire", "e-POP");
@@ -810,7 +810,7 @@ public class        Interface_graphique : Form
                 Panier.tRetourPanier trp = OPanier.AjoutFichierPanier(openFileDialog1.FileName,
                             OTraitements.sGetExtension(sel_item.Text), sel_item.Text,
                             OTraitements.sGetType(sel_item.Text), "", OTraitements.sGetValidation(sel_item.Text));
-                if (trp == Panier.tRetourPanier.AjouteFichierPanierOK)  // Ajout OK
+                if (trp == Panier.tRetourPanier.AjoutPanierOK)  // Ajout OK
                 {
                     OPanier.generePanierXML();
                     affichePanier(OPanier);
@@ -917,7 +917,7 @@ public class        Interface_graphique : Form
     {
         if (File.Exists(sPathApplication + "\\log\\log.html"))
         {
-            System.Diagnostics.Process.Start(sPathApplication + "\\log\\log.html");
+            Utils.OuvreDocument(sPathApplication + "\\log\\log.html");
         }
     }
 
@@ -976,7 +976,7 @@ public class        Interface_graphique : Form
                         return;
                     }
                     MessageBox.Show("L'export du panier a réussi dans " + OExplorateur.sGetChemin() + "\\", "e-POP");
-                    System.Diagnostics.Process.Start(sPathApplication + "\\log\\log.html");
+                    Utils.OuvreDocument(sPathApplication + "\\log\\log.html");
                     return;
                 case DialogResult.Cancel:
                     OExplorateur.Hide();
@@ -997,7 +997,7 @@ public class        Interface_graphique : Form
                 log.WriteLine("--------------------------------------<br><br></html>");
                 log.WriteLine("</body></html>");
                 log.Close();
-                System.Diagnostics.Process.Start(sPathApplication + "\\log\\log.html");
+                Utils.OuvreDocument(sPathApplication + "\\log\\log.html");
                 return;
             }
             log.WriteLine("--------------------------------------<br>");
@@ -1100,7 +1100,7 @@ public class        Interface_graphique : Form
             log.WriteLine("</body></html>");
             log.Close();
             MessageBox.Show("Le panier a été envoyé à e-PMSI, consultez le rapport d'envoi", "e-POP");
-            System.Diagnostics.Process.Start(sPathApplication + "\\log\\log.html");
+            Utils.OuvreDocument(sPathApplication + "\\log\\log.html");
             // Generation de l'archive de sauvegarde
             String sZip = "";
 

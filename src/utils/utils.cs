@@ -110,6 +110,15 @@ namespace POP_MCO
 			return sReturn;
 
 		}
+
+		/// <summary>Ouvre le document avec le programme associé (xdg-open hors de Windows)</summary>
+		public static void OuvreDocument(string sChemin)
+		{
+			if (Environment.OSVersion.Platform == PlatformID.Unix)
+				System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdg-open", "\"" + sChemin.Replace('\\', '/') + "\"") { UseShellExecute = false });
+			else
+				System.Diagnostics.Process.Start(sChemin);
+		}
 	}
 
     public class WebUtils
@@ -119,11 +128,9 @@ namespace POP_MCO
 
         }
 
-        public static bool isUrlResponding(string sURL, string sProxyLogin, string sProxyPwd)
+        /// <summary>Proxy du fichier epop.ini appliqué à la requête (faux si ses paramètres sont erronés)</summary>
+        public static bool bAppliqueProxy(System.Net.HttpWebRequest MyHWRequest, string sProxyLogin, string sProxyPwd)
         {
-            System.Net.HttpWebRequest MyHWRequest = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(sURL);
-            MyHWRequest.Timeout = -1;    // On met un temps d'attente illimité
-
             // Lecture du fichier ini pour savoir si on doit passer par un proxy
             string chemin = System.Windows.Forms.Application.ExecutablePath.ToString();
             FileInfo chemin_rep = new FileInfo(chemin);
@@ -155,6 +162,16 @@ namespace POP_MCO
                     return false;
                 }
             }
+
+            return true;
+        }
+
+        public static bool isUrlResponding(string sURL, string sProxyLogin, string sProxyPwd)
+        {
+            System.Net.HttpWebRequest MyHWRequest = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(sURL);
+            MyHWRequest.Timeout = -1;    // On met un temps d'attente illimité
+
+            if (!bAppliqueProxy(MyHWRequest, sProxyLogin, sProxyPwd)) return false;
 
             MyHWRequest.Method = "POST";
             // Dans le cas d'echos envoyés en X-WWW-FORM-URLENCODED

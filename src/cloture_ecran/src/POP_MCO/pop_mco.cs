@@ -249,7 +249,7 @@ namespace POP_MCO
 				srLog.Close();
 				swLog.Close();
 
-				System.Diagnostics.Process.Start(sDirLog+"fichsup.log.txt");
+				Utils.OuvreDocument(sDirLog+"fichsup.log.txt");
 
 				if(iRap==0 ||(iTexteErrone==iRap && iRap>0))
 				{
@@ -346,7 +346,7 @@ namespace POP_MCO
 				i=0;
 				while(i<this.nbFichiersPanier)
 				{
-					sFilePath=lePanier[i].sFilePath.Substring(lePanier[i].sFilePath.LastIndexOf("\\")+1);
+					sFilePath=lePanier[i].sFilePath.Substring(lePanier[i].sFilePath.LastIndexOfAny(new char[] {'\\', '/'})+1);
 					File.Copy(lePanier[i].sFilePath,sDirTmp+sFilePath,true);
 					sContenu+="<fichier>\n\t<libelle>"+ lePanier[i].sLibelle+ "</libelle>\n\t" +
 						"<nomfichier>"+sFilePath+ "</nomfichier>\n\t" + 
@@ -850,7 +850,7 @@ namespace POP_MCO
         private static bool bDansRepertoire(string sBase, string sChemin)
         {
             string sBaseComplet = Path.GetFullPath(sBase);
-            if (!sBaseComplet.EndsWith("\\")) sBaseComplet += "\\";
+            if (!sBaseComplet.EndsWith(Path.DirectorySeparatorChar.ToString())) sBaseComplet += Path.DirectorySeparatorChar;
             return Path.GetFullPath(sChemin).StartsWith(sBaseComplet, StringComparison.OrdinalIgnoreCase);
         }
 
