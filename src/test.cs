@@ -1422,19 +1422,14 @@ public class        Interface_graphique : Form
     private void Interface_graphique_Closing(object sender, System.ComponentModel.CancelEventArgs e)
     {
         sauverParam();
-        if (OPanier.getNbFichiersPanier() != 0)
+        if (OPanier != null && OPanier.getNbFichiersPanier() != 0)
         {
-            if (afficheDialogue("Voulez vous quitter ? Le panier sera perdu s'il n'a pas été enregistré."))
-            {
-                Application.Exit();
-            }
-            else
+            if (!afficheDialogue("Voulez vous quitter ? Le panier sera perdu s'il n'a pas été enregistré."))
             {
                 e.Cancel = true;
             }
             return;
         }
-        Application.Exit();
         return;
     }
 
