@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -16,11 +17,12 @@ namespace Tests
 
 		static Programme()
 		{
-			// The desktop's opener (xdg-open) hands documents to $BROWSER: here a script that notes them.
-			string script = Path.Combine(Path.GetTempPath(), "epop-ouvre.sh");
-			File.WriteAllText(script, "#!/bin/sh\necho \"$1\" >> " + ouverts + "\n");
-			System.Diagnostics.Process.Start("chmod", "+x " + script).WaitForExit();
-			Environment.SetEnvironmentVariable("BROWSER", script);
+			// The desktop's opener, xdg-open, is found first in a folder of the tests: it notes the documents.
+			string dossier = Path.Combine(Path.GetTempPath(), "epop-opener");
+			Directory.CreateDirectory(dossier);
+			File.WriteAllText(Path.Combine(dossier, "xdg-open"), "#!/bin/sh\necho \"$1\" >> " + ouverts + "\n");
+			System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(dossier, "xdg-open")).WaitForExit();
+			Environment.SetEnvironmentVariable("PATH", dossier + ":" + Environment.GetEnvironmentVariable("PATH"));
 		}
 
 		/// <summary>Runs a test's steps on a thread of their own, as Application.Exit ends its thread's next message loop.</summary>
@@ -30,7 +32,7 @@ namespace Tests
 			Thread fil = new Thread(() => { try { etapes(); } catch (Exception e) { erreur = e; } });
 			fil.SetApartmentState(ApartmentState.STA);
 			fil.Start();
-			fil.Join();
+			if (!fil.Join(30000)) throw new TimeoutException("a window waits for an answer");
 			if (erreur != null) throw new Exception(erreur.Message, erreur);
 		}
 
@@ -64,6 +66,17 @@ namespace Tests
 		{
 			Interface_graphique.getLePanier().VidePanier();
 			f.Dispose();
+		}
+
+		/// <summary>What a "Traitement(s)" menu item does once its file is chosen (Mono's file dialog can't be driven here).</summary>
+		public static Panier.tRetourPanier Ajoute(Interface_graphique f, string traitement, string fichier)
+		{
+			Traitements t = Champ<Traitements>(f, "OTraitements");
+			Panier p = Interface_graphique.getLePanier();
+			Panier.tRetourPanier trp = p.AjoutFichierPanier(fichier, t.sGetExtension(traitement), traitement, t.sGetType(traitement), "", t.sGetValidation(traitement));
+			p.generePanierXML();
+			f.affichePanier(p);
+			return trp;
 		}
 
 		public static T Champ<T>(object o, string nom)
@@ -116,17 +129,6 @@ namespace Tests
 		public static readonly Action<Form> Ok = f => f.DialogResult = DialogResult.OK;
 		public static readonly Action<Form> Annule = f => f.DialogResult = DialogResult.Cancel;
 
-		/// <summary>Picks the file in the file dialog.</summary>
-		public static Action<Form> Fichier(string chemin)
-		{
-			return f =>
-			{
-				object dialogue = Programme.Champ<object>(f, "owner");
-				Programme.Champ<ComboBox>(dialogue, "fileNameComboBox").Text = chemin;
-				Programme.Champ<Button>(dialogue, "openSaveButton").PerformClick();
-			};
-		}
-
 		/// <summary>Types the folder in the Explorateur and clicks OK.</summary>
 		public static Action<Form> Dossier(string chemin)
 		{
@@ -148,13 +150,13 @@ namespace Tests
 		void Repond()
 		{
 			vues.RemoveAll(f => !f.Visible);
-			foreach (Form f in Application.OpenForms)
+			foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
 			{
 				if (!f.Visible || !f.Modal || vues.Contains(f)) continue;
 				vues.Add(f);
 				FieldInfo texte = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
 				if (texte != null) Messages.Add((string)texte.GetValue(f));
-				(reponses.Count > 0 ? reponses.Dequeue() : Ok)(f);
+								f.BeginInvoke(reponses.Count > 0 ? reponses.Dequeue() : Ok, f);
 				return;
 			}
 		}
