@@ -187,6 +187,7 @@ namespace POP_MCO
             }
 
             MyStreamWriter.Close();
+            MyHWRequest.Abort();    // On libère la connexion : sa réponse n'est pas attendue
             return true;
 
 
