@@ -44,9 +44,9 @@ namespace POP_MCO
 			this.dataGridJournal.Size = new System.Drawing.Size(560, 240);
 			this.buttonOuvrir.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
 			this.buttonOuvrir.ForeColor = System.Drawing.Color.Navy;
-			this.buttonOuvrir.Location = new System.Drawing.Point(384, 256);
+			this.buttonOuvrir.Location = new System.Drawing.Point(360, 256);
 			this.buttonOuvrir.Name = "buttonOuvrir";
-			this.buttonOuvrir.Size = new System.Drawing.Size(88, 23);
+			this.buttonOuvrir.Size = new System.Drawing.Size(112, 23);
 			this.buttonOuvrir.Text = "Ouvrir le panier";
 			this.buttonOuvrir.Click += new System.EventHandler(this.buttonOuvrir_Click);
 			this.buttonFermer.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
