@@ -19,10 +19,10 @@ namespace Tests
 			string archive = Donnees.ArchiveRsa(Donnees.NouveauDossier());
 			Programme.Execute(() =>
 			{
-				using (Dialogues d = new Dialogues())
+				using (Dialogues d = new Dialogues(Dialogues.Fichier(archive)))
 				{
 					Interface_graphique f = Programme.DemarreAvecFiness();
-					Assert.Equal(Panier.tRetourPanier.AjoutPanierOK, Programme.Ajoute(f, Rsa, archive));
+					Programme.Menu(f, Rsa);
 					Assert.Empty(d.Messages);
 					Assert.Equal(1, Programme.LignesAffichees(f));
 					Panier.tPanier fichier = Interface_graphique.getLePanier().getPanier()[0];
@@ -41,10 +41,10 @@ namespace Tests
 				Donnees.LigneMon("15022026"), Donnees.LigneMon("15082026"), Donnees.LigneMon("3102202X"), "trop court");
 			Programme.Execute(() =>
 			{
-				using (Dialogues d = new Dialogues())
+				using (Dialogues d = new Dialogues(Dialogues.Fichier(fichier)))
 				{
 					Interface_graphique f = Programme.DemarreAvecFiness();
-					Programme.Ajoute(f, Mon, fichier);
+					Programme.Menu(f, Mon);
 					Assert.Empty(d.Messages);
 					Assert.Equal(1, Programme.LignesAffichees(f));
 					Assert.Equal(Programme.Dossier + "\\wks\\123456789.2026.1.mon.zip", Interface_graphique.getLePanier().getPanier()[0].sFilePath);
@@ -71,7 +71,7 @@ namespace Tests
 			string sansLigneCorrecte = Donnees.FichierMon(dossier, Donnees.LigneMon("15082026"));
 			Programme.Execute(() =>
 			{
-				using (Dialogues d = new Dialogues())
+				using (Dialogues d = new Dialogues(Dialogues.Ok, Dialogues.Fichier(Programme.Fichier("epop.cfg"))))
 				{
 					Interface_graphique f = Programme.Demarre();
 					Programme.Champ<TextBox>(f, "textBoxFiness").Text = "12345678";
@@ -82,12 +82,14 @@ namespace Tests
 					Programme.Champ<Control>(f, "textBoxFiness").Focus();
 					Programme.Champ<Control>(f, "comboBox2").Focus();
 					Assert.Equal("2A3456789", Interface_graphique.getFiness());
+					Programme.Menu(f, Rsa);
 					Assert.Equal(Panier.tRetourPanier.ErreurSignature, Programme.Ajoute(f, Rsa, fausse));
 					Assert.Equal(Panier.tRetourPanier.ErreurFichierErrone, Programme.Ajoute(f, Mon, sansLigneCorrecte));
 					Assert.Equal(Panier.tRetourPanier.ErreurZipCorrompu, Programme.Ajoute(f, Rsa, sansLigneCorrecte));
 					Assert.Equal(Panier.tRetourPanier.AjoutPanierOK, Programme.Ajoute(f, Rsa, archive));
 					Assert.Equal(Panier.tRetourPanier.ErreurDoublon, Programme.Ajoute(f, Rsa, archive));
-					Assert.Equal(new[] { "Numéro Finess incorrect", "Le fichier est altéré et par conséquent inexploitable", "Le fichier est erroné",
+					Assert.Equal(new[] { "Numéro Finess incorrect", "Vous ne pouvez pas ajouter ce fichier depuis ce répertoire",
+						"Le fichier est altéré et par conséquent inexploitable", "Le fichier est erroné",
 						"Un fichier [" + Rsa + "] se trouve déjà dans le panier. L'ajout de " + archive + " est impossible" }, d.Messages);
 					Assert.Equal(1, Interface_graphique.getLePanier().getNbFichiersPanier());
 					Assert.Equal(1, Programme.LignesAffichees(f));
@@ -140,7 +142,7 @@ namespace Tests
 			Programme.Execute(() =>
 			{
 				using (Dialogues d = new Dialogues(Dialogues.Ok, Dialogues.Dossier(Programme.Dossier), Dialogues.Ok,
-					Dialogues.Dossier(dossier), Dialogues.Ok))
+					Dialogues.Dossier(dossier), Dialogues.Ok, Dialogues.Ok, Dialogues.Fichier(panier)))
 				{
 					Interface_graphique f = Programme.DemarreAvecFiness();
 					Programme.Menu(f, "Enregistrer le panier");
@@ -150,11 +152,7 @@ namespace Tests
 					Assert.False(File.Exists(Path.Combine(Programme.Dossier, "123456789.2026.1.panier.zip")));
 					Programme.Menu(f, "Enregistrer le panier");
 					Assert.True(File.Exists(panier));
-					Programme.Ferme(f);
-					f = Programme.DemarreAvecFiness();
-					Assert.Equal(Panier.tRetourPanier.OuvrePanierOK, Interface_graphique.getLePanier().bOuvrePanier(panier));
-					Interface_graphique.getLePanier().generePanierXML();
-					f.affichePanier(Interface_graphique.getLePanier());
+					Programme.Menu(f, "Ouvrir un panier");
 					Assert.Equal(2, Programme.LignesAffichees(f));
 					Panier.tPanier[] fichiers = Interface_graphique.getLePanier().getPanier();
 					Assert.Equal(new[] { Rsa, Mon }, fichiers.Take(2).Select(p => p.sLibelle));
@@ -162,7 +160,9 @@ namespace Tests
 					Assert.Equal("mon.fmt", fichiers[1].sValidation);
 					Assert.Equal(new[] { "Le panier est vide, vous ne pouvez pas l'enregistrer",
 						"Vous ne pouvez pas enregistrer le panier dans le répertoire d'installation",
-						"Le panier a été enregistré avec succès dans " + dossier + "\\" }, d.Messages);
+						"Le panier a été enregistré avec succès dans " + dossier + "\\",
+						"Ouvrir un panier vous fera perdre le panier courant. Etes vous sûr de vouloir continuer ?",
+						"L'import du panier " + panier + " a réussi" }, d.Messages);
 					Programme.Ferme(f);
 				}
 			});

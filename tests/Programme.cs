@@ -81,7 +81,9 @@ namespace Tests
 
 		public static T Champ<T>(object o, string nom)
 		{
-			return (T)o.GetType().GetField(nom, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+			Type type = o.GetType();
+			while (type.GetField(nom, BindingFlags.NonPublic | BindingFlags.Instance) == null) type = type.BaseType;
+			return (T)type.GetField(nom, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 		}
 
 		public static void Clique(Form f, string bouton)
@@ -128,6 +130,23 @@ namespace Tests
 
 		public static readonly Action<Form> Ok = f => f.DialogResult = DialogResult.OK;
 		public static readonly Action<Form> Annule = f => f.DialogResult = DialogResult.Cancel;
+
+		/// <summary>Types the file's path in Mono's file dialog and clicks Open, again until the dialog has read its folder and closes.</summary>
+		public static Action<Form> Fichier(string chemin)
+		{
+			return f =>
+			{
+				object dialogue = Programme.Champ<object>(f, "owner");
+				System.Windows.Forms.Timer essai = new System.Windows.Forms.Timer { Interval = 300 };
+				essai.Tick += delegate
+				{
+					Programme.Champ<ComboBox>(dialogue, "fileNameComboBox").Text = chemin;
+					Programme.Champ<Button>(dialogue, "openSaveButton").PerformClick();
+					if (f.DialogResult == DialogResult.OK) essai.Dispose();
+				};
+				essai.Start();
+			};
+		}
 
 		/// <summary>Types the folder in the Explorateur and clicks OK.</summary>
 		public static Action<Form> Dossier(string chemin)
