@@ -45,9 +45,9 @@ namespace Tests
 						ZipFile.ExtractToDirectory(pop, contenu);
 						string[] fichiers = Directory.GetFiles(contenu).Where(n => !n.EndsWith(".mnf")).OrderBy(n => n.EndsWith(".sig") ? "" : n, StringComparer.Ordinal).ToArray();
 						Assert.Equal(fichiers.Select(ci.CalculHashFile), File.ReadAllLines(Path.Combine(contenu, "manifeste.mnf")));
-						Assert.Contains(File.ReadAllLines(Path.Combine(contenu, "ctlversion.sig")).Last(), new[] { ci.CalculVersion(new[] {
-							Programme.Fichier("e-POP.exe"), Programme.Fichier("epop.cfg"), Programme.Fichier("sys", "pop_config.xml"),
-							Programme.Fichier("sys", "fmt", "mon.fmt"), Programme.Fichier("sys", "fmt", "dmi.fmt") }) });
+						Assert.Equal(ci.CalculVersion(new[] { Programme.Fichier("e-POP.exe"), Programme.Fichier("epop.cfg"),
+							Programme.Fichier("sys", "pop_config.xml"), Programme.Fichier("sys", "fmt", "mon.fmt"), Programme.Fichier("sys", "fmt", "dmi.fmt") }),
+							File.ReadAllLines(Path.Combine(contenu, "ctlversion.sig")).Last());
 					}
 					Assert.Contains("NB FICHIERS EXPORTES : 2", File.ReadAllText(Programme.Fichier("log", "log.html")));
 					Assert.Equal(Programme.Fichier("log", "log.html"), Programme.Ouverts(2).Last());

@@ -8,7 +8,7 @@ namespace Ini
 	/// <summary>Lecture et écriture d'un fichier .ini ([section] puis cle=valeur)</summary>
 	public class IniFile
 	{
-		public string path;
+		private string path;
 
 		public IniFile(string INIPath)
 		{
