@@ -18,9 +18,7 @@ namespace Tests
 			{
 				using (Dialogues d = new Dialogues())
 				{
-					Interface_graphique f = Programme.DemarreAvecFiness();
-					Programme.Ajoute(f, "RSA anonymisés", Donnees.ArchiveRsa(dossier));
-					Programme.Ajoute(f, "Médicaments onéreux", Donnees.FichierMon(dossier, Donnees.LigneMon("15022026")));
+					Interface_graphique f = Programme.DemarreAvecDeuxFichiers(dossier);
 					Programme.Champ<TextBox>(f, "textBoxLogin").Text = "etab";
 					Programme.Champ<TextBox>(f, "textBoxPasswd").Text = motDePasse;
 					ServeurEpmsi.ServeurEpmsi epmsi = new ServeurEpmsi.ServeurEpmsi(new Uri(Interface_graphique.urlePMSI).Port, "etab", "secret", recus);

@@ -12,16 +12,6 @@ namespace Tests
 	/// <summary>Export POP, Rapport and the Journal window.</summary>
 	public class ExportTests
 	{
-		const string Rsa = "RSA anonymisés", Mon = "Médicaments onéreux";
-
-		static Interface_graphique DemarreAvecDeuxFichiers(string dossier)
-		{
-			Interface_graphique f = Programme.DemarreAvecFiness();
-			Programme.Ajoute(f, Rsa, Donnees.ArchiveRsa(dossier));
-			Programme.Ajoute(f, Mon, Donnees.FichierMon(dossier, Donnees.LigneMon("15022026")));
-			return f;
-		}
-
 		[Fact]
 		public void LExportEcritUnPopZipParFichierAvecSonManifesteLeRapportLaSauvegardeEtLeJournal()
 		{
@@ -31,7 +21,7 @@ namespace Tests
 			{
 				using (Dialogues d = new Dialogues(Dialogues.Dossier(Programme.Dossier), Dialogues.Ok, Dialogues.Dossier(sortie), Dialogues.Ok))
 				{
-					Interface_graphique f = DemarreAvecDeuxFichiers(dossier);
+					Interface_graphique f = Programme.DemarreAvecDeuxFichiers(dossier);
 					Programme.Clique(f, "button1");
 					Programme.Clique(f, "button1");
 					Assert.Equal(new[] { "Vous ne pouvez pas exporter le panier dans le répertoire d'installation",
@@ -69,7 +59,7 @@ namespace Tests
 			{
 				using (Dialogues d = new Dialogues(Dialogues.Dossier(sortie), Dialogues.Ok))
 				{
-					Interface_graphique f = DemarreAvecDeuxFichiers(dossier);
+					Interface_graphique f = Programme.DemarreAvecDeuxFichiers(dossier);
 					File.AppendAllText(Path.Combine(dossier, "123456789.2026.1.rsa.zip"), "modifie");
 					Programme.Clique(f, "button1");
 					Assert.Equal(new[] { "Impossible d'exporter le panier, consultez le rapport" }, d.Messages);
@@ -91,7 +81,7 @@ namespace Tests
 			{
 				using (Dialogues d = new Dialogues(Dialogues.Dossier(Donnees.NouveauDossier())))
 				{
-					Interface_graphique f = DemarreAvecDeuxFichiers(dossier);
+					Interface_graphique f = Programme.DemarreAvecDeuxFichiers(dossier);
 					Programme.Clique(f, "button1");
 					Interface_graphique.getLePanier().VidePanier();
 					Programme.Menu(f, "Journal");

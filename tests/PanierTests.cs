@@ -102,15 +102,11 @@ namespace Tests
 		public void EnleverEtViderDemandentConfirmation()
 		{
 			string dossier = Donnees.NouveauDossier();
-			string archive = Donnees.ArchiveRsa(dossier);
-			string mon = Donnees.FichierMon(dossier, Donnees.LigneMon("15022026"));
 			Programme.Execute(() =>
 			{
 				using (Dialogues d = new Dialogues(Dialogues.Annule, Dialogues.Ok, Dialogues.Annule, Dialogues.Ok))
 				{
-					Interface_graphique f = Programme.DemarreAvecFiness();
-					Programme.Ajoute(f, Rsa, archive);
-					Programme.Ajoute(f, Mon, mon);
+					Interface_graphique f = Programme.DemarreAvecDeuxFichiers(dossier);
 					Assert.Equal(2, Programme.LignesAffichees(f));
 					Programme.Champ<DataGrid>(f, "dataGrid1").CurrentRowIndex = 0;
 					Programme.Clique(f, "buttonEnleveFichier");
@@ -136,8 +132,6 @@ namespace Tests
 		public void UnPanierEnregistreSeRouvreAvecSesFichiers()
 		{
 			string dossier = Donnees.NouveauDossier();
-			string archive = Donnees.ArchiveRsa(dossier);
-			string mon = Donnees.FichierMon(dossier, Donnees.LigneMon("15022026"));
 			string panier = Path.Combine(dossier, "123456789.2026.1.panier.zip");
 			Programme.Execute(() =>
 			{
@@ -146,8 +140,8 @@ namespace Tests
 				{
 					Interface_graphique f = Programme.DemarreAvecFiness();
 					Programme.Menu(f, "Enregistrer le panier");
-					Programme.Ajoute(f, Rsa, archive);
-					Programme.Ajoute(f, Mon, mon);
+					Programme.Ferme(f);
+					f = Programme.DemarreAvecDeuxFichiers(dossier);
 					Programme.Menu(f, "Enregistrer le panier");
 					Assert.False(File.Exists(Path.Combine(Programme.Dossier, "123456789.2026.1.panier.zip")));
 					Programme.Menu(f, "Enregistrer le panier");

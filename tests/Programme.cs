@@ -62,6 +62,15 @@ namespace Tests
 			return f;
 		}
 
+		/// <summary>Starts e-POP with an RSA archive and a supplementary file, made in the folder, in its basket.</summary>
+		public static Interface_graphique DemarreAvecDeuxFichiers(string dossier)
+		{
+			Interface_graphique f = DemarreAvecFiness();
+			Ajoute(f, "RSA anonymisés", Donnees.ArchiveRsa(dossier));
+			Ajoute(f, "Médicaments onéreux", Donnees.FichierMon(dossier, Donnees.LigneMon("15022026")));
+			return f;
+		}
+
 		public static void Ferme(Interface_graphique f)
 		{
 			Interface_graphique.getLePanier().VidePanier();
