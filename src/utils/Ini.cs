@@ -18,48 +18,58 @@ namespace Ini
 		/// <summary>Ecrit la valeur de la clé dans la section (créées si absentes)</summary>
 		public void IniWriteValue(string Section, string Key, string Value)
 		{
-			ArrayList lignes = new ArrayList();
-			if (File.Exists(path)) lignes.AddRange(File.ReadAllLines(path, Encoding.Default));
-			int iSection = -1;
-			int iFin = lignes.Count;
-			for (int i = 0; i < lignes.Count; i++)
+			ArrayList lignes = new ArrayList(sLignes());
+			int iFin;
+			int iCle = iTrouveCle(lignes, Section, Key, out iFin);
+			if (iCle >= 0)
+				lignes[iCle] = Key + "=" + Value;
+			else
 			{
-				string ligne = ((string)lignes[i]).Trim();
-				if (ligne.StartsWith("["))
+				if (iFin < 0)
 				{
-					if (iSection >= 0) { iFin = i; break; }
-					if (String.Compare(ligne, "[" + Section + "]", true) == 0) iSection = i;
+					lignes.Add("[" + Section + "]");
+					iFin = lignes.Count;
 				}
-				else if (iSection >= 0 && sCle(ligne) != null && String.Compare(sCle(ligne), Key, true) == 0)
-				{
-					lignes[i] = Key + "=" + Value;
-					File.WriteAllLines(path, (string[])lignes.ToArray(typeof(string)), Encoding.Default);
-					return;
-				}
+				lignes.Insert(iFin, Key + "=" + Value);
 			}
-			if (iSection < 0)
-			{
-				lignes.Add("[" + Section + "]");
-				iFin = lignes.Count;
-			}
-			lignes.Insert(iFin, Key + "=" + Value);
 			File.WriteAllLines(path, (string[])lignes.ToArray(typeof(string)), Encoding.Default);
 		}
 
 		/// <summary>Lit la valeur de la clé dans la section ("" si absente)</summary>
 		public string IniReadValue(string Section, string Key)
 		{
-			if (!File.Exists(path)) return "";
-			bool bDansSection = false;
-			foreach (string l in File.ReadAllLines(path, Encoding.Default))
+			ArrayList lignes = new ArrayList(sLignes());
+			int iFin;
+			int iCle = iTrouveCle(lignes, Section, Key, out iFin);
+			if (iCle < 0) return "";
+			string ligne = (string)lignes[iCle];
+			return ligne.Substring(ligne.IndexOf('=') + 1).Trim();
+		}
+
+		private string[] sLignes()
+		{
+			return File.Exists(path) ? File.ReadAllLines(path, Encoding.Default) : new string[0];
+		}
+
+		/// <summary>Ligne de la clé dans la section (-1 si absente) ; iFin : fin de la section (-1 si absente)</summary>
+		private static int iTrouveCle(ArrayList lignes, string Section, string Key, out int iFin)
+		{
+			iFin = -1;
+			for (int i = 0; i < lignes.Count; i++)
 			{
-				string ligne = l.Trim();
+				string ligne = ((string)lignes[i]).Trim();
 				if (ligne.StartsWith("["))
-					bDansSection = String.Compare(ligne, "[" + Section + "]", true) == 0;
-				else if (bDansSection && sCle(ligne) != null && String.Compare(sCle(ligne), Key, true) == 0)
-					return ligne.Substring(ligne.IndexOf('=') + 1).Trim();
+				{
+					if (iFin >= 0) return -1;
+					if (String.Compare(ligne, "[" + Section + "]", true) == 0) iFin = i + 1;
+				}
+				else if (iFin >= 0)
+				{
+					if (sCle(ligne) != null && String.Compare(sCle(ligne), Key, true) == 0) return i;
+					iFin = i + 1;
+				}
 			}
-			return "";
+			return -1;
 		}
 
 		private static string sCle(string ligne)
