@@ -775,6 +775,7 @@ public class        Interface_graphique : Form
 
     public void affichePanier(Panier OPanier)
     {
+        dataGrid1.DataSource = null;
         dataSet1.Clear();
         if (OPanier.getNbFichiersPanier() > 0)
         {

@@ -108,12 +108,12 @@ namespace Tests
 				{
 					Interface_graphique f = Programme.DemarreAvecDeuxFichiers(dossier);
 					Assert.Equal(2, Programme.LignesAffichees(f));
-					Programme.Champ<DataGrid>(f, "dataGrid1").CurrentRowIndex = 0;
+					Programme.Champ<DataGrid>(f, "dataGrid1").CurrentRowIndex = 1;
 					Programme.Clique(f, "buttonEnleveFichier");
 					Assert.Equal(2, Interface_graphique.getLePanier().getNbFichiersPanier());
 					Programme.Clique(f, "buttonEnleveFichier");
 					Assert.Equal(1, Programme.LignesAffichees(f));
-					Assert.Equal(Mon, Interface_graphique.getLePanier().getPanier()[0].sLibelle);
+					Assert.Equal(Rsa, Interface_graphique.getLePanier().getPanier()[0].sLibelle);
 					Programme.Clique(f, "buttonVidePanier");
 					Assert.Equal(1, Interface_graphique.getLePanier().getNbFichiersPanier());
 					Programme.Clique(f, "buttonVidePanier");
