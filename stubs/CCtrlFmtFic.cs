@@ -41,10 +41,11 @@ namespace ATIH.API.PP.UTILS
 			iLues = 0; iAcceptees = 0; iErronees = 0;
 
 			StreamWriter swLog = new StreamWriter(sLogFile, false, Encoding.Default);
-			StreamWriter swOut = new StreamWriter(sOutFile, false, Encoding.Default);
+			Encoding oOctets = Encoding.GetEncoding(28591); // un caractère par octet : les lignes gardées restent telles quelles
+			StreamWriter swOut = new StreamWriter(sOutFile, false, oOctets);
 			try
 			{
-				foreach (string sLigne in File.ReadAllLines(sFile, Encoding.Default))
+				foreach (string sLigne in File.ReadAllLines(sFile, oOctets))
 				{
 					iLues++;
 					string sErreur = sControleLigne(sLigne, dDebut, dFin);

@@ -48,7 +48,8 @@ namespace Tests
 					Assert.Empty(d.Messages);
 					Assert.Equal(1, Programme.LignesAffichees(f));
 					Assert.Equal(Programme.Dossier + "\\wks\\123456789.2026.1.mon.zip", Interface_graphique.getLePanier().getPanier()[0].sFilePath);
-					Assert.Equal(new[] { Donnees.LigneMon("15022026") }, File.ReadAllLines(Programme.Fichier("wks", "123456789.2026.1.mon")));
+					Assert.Equal(System.Text.Encoding.ASCII.GetBytes(Donnees.LigneMon("15022026") + Environment.NewLine),
+						File.ReadAllBytes(Programme.Fichier("wks", "123456789.2026.1.mon")));
 					string rapport = File.ReadAllText(Programme.Fichier("log", "fichsup.log.txt"));
 					Assert.Contains("NB LIGNES LUES : 4", rapport);
 					Assert.Contains("NB LIGNES CORRECTES : 1", rapport);
