@@ -124,6 +124,13 @@ namespace Tests
 						"Vous allez enlever un fichier. Etes vous sûr de vouloir continuer ?",
 						"Vous allez effacer le panier. Etes vous sûr de vouloir continuer ?",
 						"Vous allez effacer le panier. Etes vous sûr de vouloir continuer ?" }, d.Messages);
+					// An RSA archive added where a supplementary file stood before the basket was emptied: the basket saves and reopens.
+					Panier p = Interface_graphique.getLePanier();
+					Programme.Ajoute(f, Mon, Donnees.FichierMon(dossier, Donnees.LigneMon("15022026")));
+					p.VidePanier();
+					Programme.Ajoute(f, Rsa, Path.Combine(dossier, "123456789.2026.1.rsa.zip"));
+					p.bEnregistrePanier(dossier + "/", "vide.panier.zip");
+					Assert.Equal(Panier.tRetourPanier.OuvrePanierOK, p.bOuvrePanier(Path.Combine(dossier, "vide.panier.zip")));
 					Programme.Ferme(f);
 				}
 			});

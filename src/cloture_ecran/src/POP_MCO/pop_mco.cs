@@ -177,6 +177,7 @@ namespace POP_MCO
 			this.lePanier[nbFichiersPanier].sLibelle = sTraitement;
 			this.lePanier[nbFichiersPanier].sType = sType;
 			this.lePanier[nbFichiersPanier].sExtension = sExtensionFichier;
+			this.lePanier[nbFichiersPanier].sValidation = sValidation;
 			nbFichiersPanier++;
 
 			return (tRetourPanier.AjoutPanierOK);
