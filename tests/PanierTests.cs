@@ -72,12 +72,15 @@ namespace Tests
 			string sansLigneCorrecte = Donnees.FichierMon(dossier, Donnees.LigneMon("15082026"));
 			Programme.Execute(() =>
 			{
-				using (Dialogues d = new Dialogues(Dialogues.Ok, Dialogues.Fichier(Programme.Fichier("epop.cfg"))))
+				using (Dialogues d = new Dialogues(Dialogues.Ok, Dialogues.Ok, Dialogues.Fichier(Programme.Fichier("epop.cfg"))))
 				{
 					Interface_graphique f = Programme.Demarre();
 					Programme.Champ<TextBox>(f, "textBoxFiness").Text = "12345678";
 					Programme.Menu(f, Rsa);
 					Assert.Equal("Numéro Finess incorrect", d.Tous);
+					Programme.Champ<TextBox>(f, "textBoxFiness").Text = "2A34567X9";
+					Programme.Menu(f, Rsa);
+					Assert.Equal("Numéro Finess incorrect | Numéro Finess incorrect", d.Tous);
 					Programme.Champ<TextBox>(f, "textBoxFiness").Text = "2a3456789";
 					Programme.Champ<ComboBox>(f, "comboBox1").SelectedIndex = 0;
 					Programme.Champ<Control>(f, "textBoxFiness").Focus();
@@ -89,7 +92,7 @@ namespace Tests
 					Assert.Equal(Panier.tRetourPanier.ErreurZipCorrompu, Programme.Ajoute(f, Rsa, sansLigneCorrecte));
 					Assert.Equal(Panier.tRetourPanier.AjoutPanierOK, Programme.Ajoute(f, Rsa, archive));
 					Assert.Equal(Panier.tRetourPanier.ErreurDoublon, Programme.Ajoute(f, Rsa, archive));
-					Assert.Equal(new[] { "Numéro Finess incorrect", "Vous ne pouvez pas ajouter ce fichier depuis ce répertoire",
+					Assert.Equal(new[] { "Numéro Finess incorrect", "Numéro Finess incorrect", "Vous ne pouvez pas ajouter ce fichier depuis ce répertoire",
 						"Le fichier est altéré et par conséquent inexploitable", "Le fichier est erroné",
 						"Un fichier [" + Rsa + "] se trouve déjà dans le panier. L'ajout de " + archive + " est impossible" }, d.Messages);
 					Assert.Equal(1, Interface_graphique.getLePanier().getNbFichiersPanier());

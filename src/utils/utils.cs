@@ -29,7 +29,7 @@ namespace POP_MCO
 					else
 					{
 						
-						if(Char.IsLetter(Finess,1))
+						if(R==1 && Char.IsLetter(Finess,1))
 						{
 							if(Char.ToUpper(Finess[1]).Equals('A'))
 							{
