@@ -111,7 +111,7 @@ public class        Interface_graphique : Form
 
     static public string getVerFichsup()
     {
-        return sVerPop;
+        return sVerFichsup;
     }
 
     static public string getVerGenrsa()
