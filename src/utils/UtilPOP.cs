@@ -22,9 +22,8 @@ namespace UtilPOP
 		/// <summary>Ecrit l'empreinte du fichier dans le manifeste</summary>
 		public void GenereManifeste(string sFilePath, string sFileManifeste)
 		{
-			StreamWriter sw = new StreamWriter(sFileManifeste, false, Encoding.Default);
-			sw.WriteLine(CalculHashFile(sFilePath));
-			sw.Close();
+			using (StreamWriter sw = new StreamWriter(sFileManifeste, false, Encoding.Default))
+				sw.WriteLine(CalculHashFile(sFilePath));
 		}
 
 		/// <summary>Vrai si l'empreinte du fichier est celle de son manifeste</summary>
@@ -85,18 +84,20 @@ namespace UtilPOP
 			}
 		}
 
-		/// <summary>Décompresse l'archive dans le dossier (créé si absent), en écrasant ; faux si l'archive est erronée</summary>
+		/// <summary>Décompresse l'archive dans le dossier (créé si absent), en écrasant ; faux si l'archive est erronée ou sort du dossier</summary>
 		public bool UnZipToFolder(string sZipFile, string sFolder)
 		{
 			try
 			{
 				CreateFolder(sFolder);
+				string sBase = Path.GetFullPath(sFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
 				using (ZipArchive zip = ZipFile.OpenRead(sZipFile))
 				{
 					foreach (ZipArchiveEntry entry in zip.Entries)
 					{
 						if (entry.Name == "") continue;
-						string sDestination = Path.Combine(sFolder, entry.FullName);
+						string sDestination = Path.GetFullPath(Path.Combine(sFolder, entry.FullName));
+						if (!sDestination.StartsWith(sBase, StringComparison.Ordinal)) return false;
 						Directory.CreateDirectory(Path.GetDirectoryName(sDestination));
 						entry.ExtractToFile(sDestination, true);
 					}
