@@ -120,9 +120,9 @@ namespace POP_MCO
 			{
 				//On ecrit la balise fichier
 				swfichier.WriteLine("<fichier>");
-				swfichier.WriteLine("\t<Traitement>"+this.lePanier[i].sLibelle+"</Traitement>");
+				swfichier.WriteLine("\t<Traitement>"+System.Security.SecurityElement.Escape(this.lePanier[i].sLibelle)+"</Traitement>");
 				swfichier.WriteLine("\t<Date>"+this.lePanier[i].sDate+"</Date>");
-				swfichier.WriteLine("\t<Fichier>"+this.lePanier[i].sFilePath+"</Fichier>");
+				swfichier.WriteLine("\t<Fichier>"+System.Security.SecurityElement.Escape(this.lePanier[i].sFilePath)+"</Fichier>");
 				swfichier.WriteLine("</fichier>");
 			}
 			
@@ -349,8 +349,8 @@ namespace POP_MCO
 				{
 					sFilePath=lePanier[i].sFilePath.Substring(lePanier[i].sFilePath.LastIndexOfAny(new char[] {'\\', '/'})+1);
 					File.Copy(lePanier[i].sFilePath,sDirTmp+sFilePath,true);
-					sContenu+="<fichier>\n\t<libelle>"+ lePanier[i].sLibelle+ "</libelle>\n\t" +
-						"<nomfichier>"+sFilePath+ "</nomfichier>\n\t" + 
+					sContenu+="<fichier>\n\t<libelle>"+ System.Security.SecurityElement.Escape(lePanier[i].sLibelle)+ "</libelle>\n\t" +
+						"<nomfichier>"+System.Security.SecurityElement.Escape(sFilePath)+ "</nomfichier>\n\t" + 
 						"<date>"+lePanier[i].sDate.ToString()+"</date>\n\t"+
 						"<type>"+lePanier[i].sType + "</type>\n\t"+
 						"<validation>"+lePanier[i].sValidation + "</validation>\n\t"+
@@ -368,6 +368,8 @@ namespace POP_MCO
 			}
 
 			sContenu+=xmlFin;
+			//Les caractères hors ISO-8859-1 sont écrits en références de caractères
+			sContenu = System.Text.RegularExpressions.Regex.Replace(sContenu, @"[\uD800-\uDBFF][\uDC00-\uDFFF]|[^\u0000-\u00FF]", m => "&#" + char.ConvertToUtf32(m.Value, 0) + ";");
 
 			byte[] bXmlBuf=new byte[sContenu.Length];
 			int j=0;
