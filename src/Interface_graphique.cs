@@ -3,11 +3,9 @@
     using System.Data;
     using System.Drawing;
     using System.IO;
-    using System.Web;
     using System.Windows.Forms;
     using System.Xml;
     using Ini;
-    using POP_MCO;
     using UtilPOP;
 
 namespace POP_MCO

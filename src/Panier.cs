@@ -3,9 +3,6 @@ using System.Collections;
 using System.Windows.Forms;
 using System.IO;
 using System.Text;
-using Microsoft.Win32;
-
-using Microsoft.VisualBasic;
 using UtilPOP;
 
 namespace POP_MCO
