@@ -694,10 +694,10 @@ public class        Interface_graphique : Form
     [STAThread]
     static void Main()
     {
-        bool tonitru;
-        string chh = "UNE CHAINE QUELCONQUE ET UNIQUE D'E-POP";
-        System.Threading.Mutex monMutex = new System.Threading.Mutex(true, chh, out tonitru);
-        if (tonitru)
+        bool bPremiereInstance;
+        string sNomMutex = "UNE CHAINE QUELCONQUE ET UNIQUE D'E-POP";
+        System.Threading.Mutex monMutex = new System.Threading.Mutex(true, sNomMutex, out bPremiereInstance);
+        if (bPremiereInstance)
         {
             Application.Run(new Interface_graphique());
             monMutex.ReleaseMutex();
@@ -859,9 +859,8 @@ public class        Interface_graphique : Form
                     MessageBox.Show("Vous ne pouvez pas enregistrer le panier dans le répertoire d'installation", "e-POP");
                     return;
                 }
-                string aresse = "0";
-                aresse = Convert.ToString(comboBox1.SelectedIndex + 1);
-                Panier.tRetourPanier trp = OPanier.bEnregistrePanier(OExplorateur.sGetChemin() + "\\", finess + "." + annee + "." + aresse + ".panier.zip");
+                string sTrimestreNum = Convert.ToString(comboBox1.SelectedIndex + 1);
+                Panier.tRetourPanier trp = OPanier.bEnregistrePanier(OExplorateur.sGetChemin() + "\\", finess + "." + annee + "." + sTrimestreNum + ".panier.zip");
                 if (trp == Panier.tRetourPanier.EnregistrePanierOK) // Enregistrement OK
                 {
                     MessageBox.Show("Le panier a été enregistré avec succès dans " + OExplorateur.sGetChemin() + "\\", "e-POP");
@@ -941,7 +940,6 @@ public class        Interface_graphique : Form
         }
 
         ControlIntegrite CI = new ControlIntegrite();
-        GestionZip GZ = new GestionZip();
         string[] pathAControler = new string[tListFilesConfig.Length + 2];
 
         pathAControler[0] = sPathApplication + "\\e-POP.exe";
@@ -1213,7 +1211,6 @@ public class        Interface_graphique : Form
             }
         }
         ControlIntegrite CI = new ControlIntegrite();
-        GestionZip GZ = new GestionZip();
         string tVers = CI.CalculVersion(tListFilesConfig);
         if (tVers != hTable)
         {

@@ -152,7 +152,7 @@ namespace POP_MCO
 				return (tRetourPanier.ErreurFichierErrone);
 			}
 			
-			if(!OControlIntegrite.VerifieIntegrite(sFileAno, sDirTmp+"manifeste.mnf"))
+			if(!OControlIntegrite.VerifieIntegrite(sFileAno, sManifesteAno))
 			{
 				System.Windows.Forms.MessageBox.Show("Le fichier est altéré et par conséquent inexploitable","e-POP");
 				return (tRetourPanier.ErreurSignature);
@@ -160,9 +160,9 @@ namespace POP_MCO
 			
 			OGestionZip.UnZipToFolder(sFileAno, sDirTmp);
 
-			System.IO.StreamReader swVerGenrsa = new StreamReader(sDirTmp+sFileSignatureGenrsa);
-			Interface_graphique.sVerGenrsa = swVerGenrsa.ReadLine();
-			swVerGenrsa.Close();
+			System.IO.StreamReader srVerGenrsa = new StreamReader(sDirTmp+sFileSignatureGenrsa);
+			Interface_graphique.sVerGenrsa = srVerGenrsa.ReadLine();
+			srVerGenrsa.Close();
 
 			if(sDate == "")
 				this.lePanier[nbFichiersPanier].sDate = System.DateTime.Now.ToString();
@@ -184,7 +184,7 @@ namespace POP_MCO
 		{
 			int    iRap=0;
 			int	   iTexteAccepte=0, iTexteErrone=0;
-			string sPrmiWks=null;
+			string sFichierWks=null;
 			string sDebut=null;
 			string sFin="";
 
@@ -219,7 +219,7 @@ namespace POP_MCO
 			}
 			sFin+= sAnnee;
 
-            sPrmiWks = sDirWks+sFiness+"."+sAnnee+"."+sTrimestreNum+"."+sExtensionFichier;
+            sFichierWks = sDirWks+sFiness+"."+sAnnee+"."+sTrimestreNum+"."+sExtensionFichier;
 
 			try
 			{
@@ -227,7 +227,7 @@ namespace POP_MCO
 				
 				validFic.ValidFic( sFilePath,sDebut,sFin,sDirSys+"ref\\",
 									sDirLog+"fichsup.log.tmp",
-									sPrmiWks,ref iRap, ref iTexteAccepte,ref iTexteErrone);
+									sFichierWks,ref iRap, ref iTexteAccepte,ref iTexteErrone);
 				
 				System.IO.StreamWriter swLog = new System.IO.StreamWriter(sDirLog+"fichsup.log.txt", false, Encoding.Default);
 
@@ -261,9 +261,9 @@ namespace POP_MCO
 			}
 			
 			string []files=new string[1];
-			files[0]=sPrmiWks;
-			OGestionZip.ZipFolder(files, sPrmiWks+".zip");
-			string sSignature=OControlIntegrite.CalculHashFile(sPrmiWks+".zip");
+			files[0]=sFichierWks;
+			OGestionZip.ZipFolder(files, sFichierWks+".zip");
+			string sSignature=OControlIntegrite.CalculHashFile(sFichierWks+".zip");
 
 
 			if(sDate == "")
@@ -271,7 +271,7 @@ namespace POP_MCO
 			else
 				this.lePanier[nbFichiersPanier].sDate = sDate;
 
-			this.lePanier[nbFichiersPanier].sFilePath = sPrmiWks+".zip";
+			this.lePanier[nbFichiersPanier].sFilePath = sFichierWks+".zip";
 			this.lePanier[nbFichiersPanier].sSignature = sSignature;
 			this.lePanier[nbFichiersPanier].sLibelle = sTraitement;
 			this.lePanier[nbFichiersPanier].sType = sType;
@@ -515,7 +515,6 @@ namespace POP_MCO
 						
 							string sAnnee       = Interface_graphique.getAnnee();
 							string sTrimestre   = Interface_graphique.getTrimestre();
-							Interface_graphique.getFiness();
 
 							string sDebut       ="0101"+sAnnee;
 							string sFin         ="";
@@ -585,7 +584,7 @@ namespace POP_MCO
 		public tRetourPanier ExportPanier(string sFolder , string sVerPop)
 		{
 			string sFileOut;
-			bool bFolderError=true;
+			bool bSansErreur=true;
 
 			var ficInfo = new FileInfo(Application.ExecutablePath);
 			string sTmpPath=ficInfo.DirectoryName+@"\temporaire";
@@ -607,32 +606,32 @@ namespace POP_MCO
 				fic = new FileInfo(lePanier[i].sFilePath);
 				if(!fic.Exists)
 				{
-					if(bFolderError)
+					if(bSansErreur)
                     {
 						swLog.WriteLine("DATE OPERATION : "+System.DateTime.Now.ToString()+"<br>");
 						swLog.WriteLine("ATTENTION ERREURS BLOQUANTES DETECTEES<br>");
 						swLog.WriteLine("------------------------------------------<br>");
 						swLog.WriteLine("Liste des fichiers en erreurs :<br>");
 					}
-					bFolderError=false;
+					bSansErreur=false;
 					swLog.WriteLine("["+lePanier[i].sLibelle +"]<br>");
 					swLog.WriteLine("Le fichier "+sFolder+"pop."+fic.Name+" est introuvable.<br>");
 				}
                 else if(lePanier[i].sSignature!=OControlIntegrite.CalculHashFile(lePanier[i].sFilePath))
 				{
-					if(bFolderError)
+					if(bSansErreur)
                     {
 						swLog.WriteLine("DATE OPERATION : "+System.DateTime.Now.ToString()+"<br>");
 						swLog.WriteLine("ATTENTION ERREURS BLOQUANTES DETECTEES<br>");
 						swLog.WriteLine("------------------------------------------<br>");
 						swLog.WriteLine("Liste des fichiers en erreurs :<br>");
 					}
-					bFolderError=false;
+					bSansErreur=false;
 					swLog.WriteLine("["+lePanier[i].sLibelle +"]<br>");
 					swLog.WriteLine("Le fichier "+sFolder+"pop."+fic.Name+" a été modifié depuis sa mise dans le panier.<br>");
 				}
 			}
-			if(bFolderError)
+			if(bSansErreur)
 			{
 				swLog.WriteLine("DATE OPERATION : "+System.DateTime.Now.ToString()+"<br>");
 				swLog.WriteLine("NB FICHIERS EXPORTES : "+nbFichiersPanier+"<br>");
@@ -657,7 +656,7 @@ namespace POP_MCO
 			}
 			swLog.Close();
 
-			if(bFolderError) //pas d'erreur => MAJ fichier journal
+			if(bSansErreur) //pas d'erreur => MAJ fichier journal
 			{
 				string sFilePanier2save;
                 sFilePanier2save = (DateTime.Now.Day.ToString()).PadLeft(2, '0') + (DateTime.Now.Month.ToString()).PadLeft(2, '0')
@@ -665,9 +664,9 @@ namespace POP_MCO
                                              + (DateTime.Now.Minute.ToString()).PadLeft(2, '0') + ((DateTime.Now.Second.ToString()).PadLeft(2, '0')) + ".zip";
 				bEnregistrePanier(sDirSauvegarde, sFilePanier2save);
 			
-                StreamReader swJournal = new StreamReader(sDirLog+sFileJournal);
-                string sXml = swJournal.ReadToEnd();
-				swJournal.Close();
+                StreamReader srJournal = new StreamReader(sDirLog+sFileJournal);
+                string sXml = srJournal.ReadToEnd();
+				srJournal.Close();
                 sXml = sXml.Substring(12, sXml.Length - 12);
 
                 string sXmlExport;

@@ -18,7 +18,7 @@ namespace POP_MCO
         int nb_traitements=0;
 		public Traitements()
 		{
-            tTraitements = tConsruitTraitements();
+            tTraitements = tConstruitTraitements();
 		}
 
         private tTraitement[] getTraitement()
@@ -78,7 +78,7 @@ namespace POP_MCO
         }
 
 
-        private tTraitement[] tConsruitTraitements()
+        private tTraitement[] tConstruitTraitements()
         {
             string sPath = System.Windows.Forms.Application.ExecutablePath.ToString();
             FileInfo myFILE_INFO = new FileInfo(sPath);

@@ -151,7 +151,7 @@ namespace POP_MCO
 
                     if (myIniFile.IniReadValue("proxy", "useproxyauth").Trim() == "1")
                     {
-                        System.Net.NetworkCredential myCredential = new System.Net.NetworkCredential(sProxyLogin as string, sProxyPwd as string);
+                        System.Net.NetworkCredential myCredential = new System.Net.NetworkCredential(sProxyLogin, sProxyPwd);
                         myWebProxy.Credentials = myCredential;
                     }
 
